@@ -1,0 +1,57 @@
+using UnityEngine;
+
+/// <summary>
+/// One fire patch that fades as drop particles hit it.
+/// </summary>
+public class TerrainComponent : MonoBehaviour
+{
+    CanvasGroup canvasGroup;
+    RectTransform rectTransform;
+    float collisionCount = 25;
+    [SerializeField] private GameObject particlePrefab;
+
+    void Start()
+    {
+        canvasGroup = GetComponent<CanvasGroup>();
+        rectTransform = GetComponent<RectTransform>();
+    }
+
+    void OnParticleCollision(GameObject other)
+    {
+        // The count is not floored, so it goes below zero and Lerp clamps alpha at 0. Twenty-five
+        // hits put a patch out, and 10 left give alpha 0.4.
+        collisionCount--;
+        SpawnStuckParticle();
+
+        float maxCollisions = 25;
+
+        // Patches already at zero alpha are never relit by this method.
+        if (canvasGroup.alpha != 0)
+        {
+            float newAlpha = Mathf.Lerp(0f, 1f, collisionCount / maxCollisions);
+
+            canvasGroup.alpha = newAlpha;
+        }
+    }
+
+    void OnParticleTrigger()
+    {
+        print("trigger!");
+    }
+
+    private void SpawnStuckParticle()
+    {
+        GameObject particleObj = Instantiate(particlePrefab, transform);
+
+        RectTransform rt = GetComponent<RectTransform>();
+
+        // z of -1 places the stuck particle in front of the patch.
+        Vector3 randomPosition = new Vector3(
+            Random.Range(rt.rect.xMin, rt.rect.xMax), 
+            Random.Range(rt.rect.yMin, rt.rect.yMax),
+            -1f);
+        particleObj.transform.position = rt.TransformPoint(randomPosition);
+
+        particleObj.GetComponent<SpriteRenderer>().sortingOrder = 2;
+    }
+}
