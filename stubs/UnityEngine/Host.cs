@@ -43,7 +43,6 @@ namespace UnityEngine
             else Input.held.Remove(key);
         }
 
-        public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
         public static void SetMousePosition(Vector3 screenPoint) => Input.mousePosition = screenPoint;
         public static void SetScrollWheel(float delta) => Input.scroll = delta;
 
@@ -145,8 +144,14 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Console.WriteLine(e.InnerException);
+                LogException(e.InnerException);
             }
+        }
+
+        /// <summary>As in Unity, an exception in a script is logged and the frame goes on.</summary>
+        internal static void LogException(Exception e)
+        {
+            Console.WriteLine($"{e.GetType().Name}: {e.Message} {e.StackTrace?.Split('\n')[0].Trim()}");
         }
 
         internal static void SendToObject(GameObject go, string message, object arg)
@@ -185,7 +190,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
+                LogException(e);
                 co.done = true;
                 return;
             }

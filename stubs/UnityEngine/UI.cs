@@ -94,7 +94,7 @@ namespace UnityEngine.SceneManagement
             foreach (var handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
             {
                 try { ((Action<Scene, LoadSceneMode>)handler)(scene, LoadSceneMode.Single); }
-                catch (Exception e) { Console.WriteLine(e); }
+                catch (Exception e) { Host.LogException(e); }
             }
         }
     }
