@@ -117,6 +117,12 @@ public class FireController : MonoBehaviour
 		// Iterate over the fire objects in the list
 		foreach (GameObject fireObject in _fireObjects)
 		{
+			// Fires put out by water or a drop stay in the list as destroyed entries, so they are
+			// skipped, as PositionIsOccupied does.
+			if (fireObject == null)
+			{
+				continue;
+			}
 
 			FireObject fireObjectComponent = fireObject.GetComponent<FireObject>();
 

@@ -45,9 +45,11 @@ public class WarningManager : MonoBehaviour
 
     public void Stop()
     {
-        // Stopping the coroutines skips the end of Flash, so coroutineStarted and isAlerting stay
-        // true. Later alerts then return early until they are reset.
+        // Stopping the coroutines skips the end of Flash, so its flags are cleared here to let the
+        // next alert start a new flash.
         StopAllCoroutines();
+        coroutineStarted = false;
+        isAlerting = false;
         SetLabelsInactive();
     }
 

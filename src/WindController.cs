@@ -122,11 +122,11 @@ public class WindController : MonoBehaviour
         // The new direction stays within two steps of the current one, so the wind shifts
         // gradually.
         int maxDif = 2;
-        // The int overload of Random.Range excludes its max, giving 0 to 6.
-        int newDir = Random.Range(0, 7);
+        // The int overload of Random.Range excludes its max, giving 0 to 7, all eight directions.
+        int newDir = Random.Range(0, 8);
         while(System.Math.Abs((int)currentDirection - newDir) > maxDif)
         {
-            newDir = Random.Range(0, 7);
+            newDir = Random.Range(0, 8);
         }
         currentDirection = (Wind)newDir;
     }
