@@ -108,9 +108,9 @@ public class TutorialScreen : MonoBehaviour
 
         else
         {
-            // This runs every frame while the tutorial is inactive, and HideCanvas also sets
-            // timeScale to 1 each time.
-            HideCanvas();
+            // This runs every frame while the tutorial is inactive, so it only hides the panel and
+            // leaves timeScale alone; HideCanvas would undo every pause, such as a crash's.
+            CanvasGroupDisplayer.Hide(blockerCanvas.GetComponent<CanvasGroup>());
         }
     }
 
