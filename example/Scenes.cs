@@ -164,7 +164,9 @@ public static class Scenes
         Box(Obj("Lake", null, 540, 740, "Water"), 46, 80, true);
 
         var pause = Obj("PauseManager").AddComponent<PauseManager>();
+        // The HQ sits at the units' flying depth (fixedZPosition), where landing measures from.
         var hq = Obj("HQ", null, 0, -300);
+        hq.transform.position = new Vector3(0, -300, -1);
         var grid = Obj("Grid", null, 0, -300);
         Unit("AW139", -40, 20, 0.5f, ui, hq, grid, warnings, pause);
         Unit("P3", 0, 35, 0.4f, ui, hq, grid, warnings, pause);

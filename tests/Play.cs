@@ -30,6 +30,34 @@ static class Play
         Do("press T", "wait 5");
     }
 
+    /// <summary>
+    /// A drop minigame entered from GameView through GameManager.EnterDrop, with the first fire
+    /// flagged, a full payload and patches of the given fire size.
+    /// </summary>
+    public static Aircraft MiniGame(string type, TerrainManager.Size size = TerrainManager.Size.LARGE)
+    {
+        FirstFire();
+        Fires[0].GetComponent<FireObject>().flaggedInDrop = true;
+        Game.activeUnit = type;
+        Game.activePayload = 100;
+        Game.EnterDrop("DropMarker(Clone)");
+        Game.activeFireSize = size;
+        Do("wait 0.1");
+        return Get<Aircraft>(type + "M");
+    }
+
+    /// <summary>Lets the intro panels close and presses Resume.</summary>
+    public static void Resume() => Do("wait 2.5", "button ResumeButton");
+
+    public static CanvasGroup[] Patches => Get<TerrainManager>("TerrainManager").GetTerrObj().Select(p => p.GetComponent<CanvasGroup>()).ToArray();
+
+    /// <summary>Sets the wind, as the wind controller does every 20 s.</summary>
+    public static void Wind(Wind direction, int speed = 30)
+    {
+        Service.Instance.windController.currentDirection = direction;
+        Service.Instance.windController.currentSpeed = speed;
+    }
+
     public static void Do(params string[] commands)
     {
         foreach (var command in commands) Program.Execute(command);
