@@ -20,7 +20,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Rect rect { get; private set; }
+        internal Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }

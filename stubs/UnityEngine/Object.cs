@@ -33,8 +33,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override string ToString() => name;
-
         internal Object CloneObject()
         {
             var copy = (Object)MemberwiseClone();
@@ -83,7 +81,7 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public T AddComponent<T>() where T : Component, new() => (T)Attach(new T());
 
@@ -146,8 +144,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
-        public Transform root => parentTransform is null ? this : parentTransform.root;
-        public int childCount => children.Count;
+        internal Transform root => parentTransform is null ? this : parentTransform.root;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -164,7 +161,7 @@ namespace UnityEngine
             set => localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
+        internal Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
         public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 right => rotation * Vector3.right;
 

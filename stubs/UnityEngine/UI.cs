@@ -2,7 +2,6 @@
 // written from the scripts that call them and shared/ENGINE.md.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace UnityEngine.UI
