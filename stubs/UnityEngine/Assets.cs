@@ -12,10 +12,10 @@ namespace UnityEngine
         public string text { get; internal set; }
     }
 
+    /// <summary>Holds no pixels; a sprite's size comes from its rect.</summary>
     public class Texture2D : Object
     {
-        internal readonly int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
@@ -107,7 +107,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
 
-        public static Camera main => Host.objects.Where(o => !o.destroyed && o.CompareTag("MainCamera") && o.activeInHierarchy)
+        public static Camera main => Host.objects.Where(o => o.CompareTag("MainCamera") && o.activeInHierarchy)
             .Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 
         float HalfWidth => orthographicSize * Screen.width / Screen.height;

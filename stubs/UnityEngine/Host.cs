@@ -18,6 +18,8 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double at)> destroys = new List<(Object, double)>();
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        /// <summary>The members one class declares, public or private; base classes are walked one by one.</summary>
+        const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         internal static bool building, buildingPrefab;
         internal static int cloning, frame, activeScene = -1, pendingScene = -1;
@@ -120,7 +122,7 @@ namespace UnityEngine
         {
             for (; type != null; type = type.BaseType)
             {
-                var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                var f = type.GetField(field, Declared);
                 if (f != null) return f;
             }
             throw new MissingFieldException(field);
@@ -133,7 +135,7 @@ namespace UnityEngine
             if (!messages.TryGetValue(key, out var method))
             {
                 for (var type = mb.GetType(); method == null && type != typeof(MonoBehaviour); type = type.BaseType)
-                    method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                    method = type.GetMethod(message, Declared);
                 messages[key] = method;
             }
             if (method == null) return;
@@ -218,7 +220,7 @@ namespace UnityEngine
             {
                 for (var type = copy.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
                 {
-                    foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (var f in type.GetFields(Declared))
                         if (f.GetValue(copy) is Object target && map.TryGetValue(target, out var mapped)) f.SetValue(copy, mapped);
                 }
             }

@@ -118,7 +118,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Host.objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.activeInHierarchy);
+            return Host.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
         }
     }
 

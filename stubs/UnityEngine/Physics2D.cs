@@ -44,7 +44,7 @@ namespace UnityEngine
         internal static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         static IEnumerable<T> Active<T>() where T : Component =>
-            Host.objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled);
+            Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled);
 
         /// <summary>With a zero direction, hits the first enabled collider that holds the point.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
@@ -65,17 +65,18 @@ namespace UnityEngine
                 rb.transform.position += (Vector3)(rb.velocity * dt);
             }
 
-            var colliders = Active<Collider2D>().OrderBy(c => c.Bounds.xMin).ToList();
+            // Each collider's box is read once a step, sorted by its left edge for the sweep.
+            var boxes = Active<Collider2D>().Select(c => (collider: c, bounds: c.Bounds)).OrderBy(box => box.bounds.xMin).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             var entered = new List<(Collider2D, Collider2D)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < boxes.Count; i++)
             {
-                Rect a = colliders[i].Bounds;
-                for (int j = i + 1; j < colliders.Count && colliders[j].Bounds.xMin <= a.xMax; j++)
+                var (first, a) = boxes[i];
+                for (int j = i + 1; j < boxes.Count && boxes[j].bounds.xMin <= a.xMax; j++)
                 {
-                    Rect b = colliders[j].Bounds;
-                    if (b.yMin > a.yMax || a.yMin > b.yMax || !(colliders[i].isTrigger || colliders[j].isTrigger)) continue;
-                    var pair = colliders[i].id < colliders[j].id ? (colliders[i], colliders[j]) : (colliders[j], colliders[i]);
+                    var (second, b) = boxes[j];
+                    if (b.yMin > a.yMax || a.yMin > b.yMax || !(first.isTrigger || second.isTrigger)) continue;
+                    var pair = first.id < second.id ? (first, second) : (second, first);
                     now.Add(pair);
                     if (!touching.Contains(pair)) entered.Add(pair);
                 }
@@ -91,8 +92,8 @@ namespace UnityEngine
             {
                 Vector3 p = ps.transform.position;
                 Transform root = ps.transform.root;
-                var below = colliders.Where(c => c.transform.root != root && c.Bounds.xMin <= p.x && c.Bounds.xMax >= p.x && c.Bounds.yMax <= p.y)
-                    .OrderByDescending(c => c.Bounds.yMax).FirstOrDefault();
+                var below = boxes.Where(box => box.collider.transform.root != root && box.bounds.xMin <= p.x && box.bounds.xMax >= p.x && box.bounds.yMax <= p.y)
+                    .OrderByDescending(box => box.bounds.yMax).FirstOrDefault().collider;
                 if (below != null) Host.SendToObject(below.gameObject, "OnParticleCollision", ps.gameObject);
             }
         }
