@@ -89,11 +89,12 @@ public static class Scenes
         return group;
     }
 
-    static void MainCamera(float size)
+    static GameObject MainCamera(float size)
     {
         var cam = Obj("Main Camera", null, 0, 0, "MainCamera");
         cam.transform.position = new Vector3(0, 0, -10);
         cam.AddComponent<Camera>().orthographicSize = size;
+        return cam;
     }
 
     static void MainMenu()
@@ -114,8 +115,7 @@ public static class Scenes
 
     static void GameView()
     {
-        MainCamera(700);
-        GameObject.Find("Main Camera").AddComponent<CameraController>().Set("panSpeed", 500f);
+        MainCamera(700).AddComponent<CameraController>().Set("panSpeed", 500f);
         Obj("Service").AddComponent<Service>();
 
         var ui = UI("Canvas-UI");
@@ -218,8 +218,7 @@ public static class Scenes
     {
         // The drop run lies east of the overworld map, clear of the fires that outlive the load.
         const float east = 4000;
-        MainCamera(900);
-        GameObject.Find("Main Camera").AddComponent<CameraFollow>()
+        MainCamera(900).AddComponent<CameraFollow>()
             .Set("minBounds", new Vector2(east - 1600, -100)).Set("maxBounds", new Vector2(east + 1600, 600));
 
         var terrainCanvas = UI("Canvas-Terrain", null, east, 0);
