@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -34,8 +35,7 @@ public class GameManager : MonoBehaviour
         }
         isInDrop = true;
 
-        int flagged = Service.Instance.fireController._fireObjects
-            .Count(fire => fire != null && fire.GetComponent<FireObject>().flaggedInDrop);
+        int flagged = FlaggedFires().Count();
 
         if (flagged >= 4)
         {
@@ -60,26 +60,30 @@ public class GameManager : MonoBehaviour
         SceneManager.LoadScene("GameView");
     }
 
+    /// <summary>The fires still burning that the current drop flagged.</summary>
+    private IEnumerable<FireObject> FlaggedFires()
+    {
+        return Service.Instance.fireController._fireObjects
+            .Where(fire => fire != null)
+            .Select(fire => fire.GetComponent<FireObject>())
+            .Where(fire => fire.flaggedInDrop);
+    }
+
     private void OnReturnedToGameView(Scene scene, LoadSceneMode mode)
     {
         SceneManager.sceneLoaded -= OnReturnedToGameView;
         isInDrop = false;
 
-        foreach (GameObject fire in Service.Instance.fireController._fireObjects)
+        foreach (FireObject fire in FlaggedFires())
         {
-            if (fire == null || !fire.GetComponent<FireObject>().flaggedInDrop)
-            {
-                continue;
-            }
-
             // A successful drop puts its fires out; otherwise they burn on, no longer flagged.
             if (dropResult == DropState.SUCCESS)
             {
-                Destroy(fire);
+                Destroy(fire.gameObject);
             }
             else
             {
-                fire.GetComponent<FireObject>().flaggedInDrop = false;
+                fire.flaggedInDrop = false;
             }
         }
 
