@@ -303,11 +303,13 @@ public class TutorialScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the tutorial for good by clearing the flag and restoring normal time.
+    /// Ends the tutorial for good by clearing the flag, cancelling the steps it has scheduled and
+    /// restoring normal time.
     /// </summary>
     private void Finish()
     {
         StopAllCoroutines();
+        CancelInvoke();
         HideCanvas();
         Service.Instance.gameManager.isTutorialActive = false;
         Time.timeScale = 1;

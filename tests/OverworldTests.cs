@@ -183,7 +183,10 @@ public class OverworldTests
         Assert.Equal(0, Time.timeScale);
         Assert.StartsWith("Left-click a unit", text.text);
 
-        Play.Do("press T");
+        // T during the play before step 5 ends the tutorial, and the steps it had scheduled never come.
+        Next();
+        Next();
+        Play.Do("press T", "wait 10.1");
         Assert.Equal(0, panel.alpha);
         Assert.Equal(1, Time.timeScale);
         SceneManager.LoadScene("GameView");

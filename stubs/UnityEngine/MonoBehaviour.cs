@@ -32,6 +32,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Host.time + time));
 
+        public void CancelInvoke() => Host.invokes.RemoveAll(call => call.owner == (object)this);
+
         public static void print(object message) => Console.WriteLine(message);
     }
 
