@@ -24,12 +24,16 @@ public class WarningManager : MonoBehaviour
     private AudioSource audioSource;
     private bool isAlerting;
     private bool coroutineStarted;
+    private Sprite cautionNormal;
+    private Sprite dangerNormal;
     
     
 
     private void Start()
     {
         audioSource = GetComponent<AudioSource>();
+        cautionNormal = cautionStd.GetComponent<Image>().sprite;
+        dangerNormal = dangerStd.GetComponent<Image>().sprite;
         SetLabelsInactive();
     }
 
@@ -45,11 +49,13 @@ public class WarningManager : MonoBehaviour
 
     public void Stop()
     {
-        // Stopping the coroutines skips the end of Flash, so its flags are cleared here to let the
-        // next alert start a new flash.
+        // Stopping the coroutines skips the end of Flash, so its flags are cleared and both icons
+        // put back to their normal look here, to let the next alert start a new flash.
         StopAllCoroutines();
         coroutineStarted = false;
         isAlerting = false;
+        cautionStd.GetComponent<Image>().sprite = cautionNormal;
+        dangerStd.GetComponent<Image>().sprite = dangerNormal;
         SetLabelsInactive();
     }
 

@@ -281,21 +281,26 @@ public class OverworldTests
         Play.FirstFire();
         var panel = Play.Get<WarningManager>("WarningPanel");
         bool Shown(string label) => panel.transform.Find(label).gameObject.activeSelf;
+        string Look(string icon) => Play.Get<Image>(icon).sprite.name;
 
         panel.Alert(WarningType.CAUTION, Warning.FUEL);
-        Assert.Equal("CautionLit", Play.Get<Image>("Caution").sprite.name);
+        Assert.Equal("CautionLit", Look("Caution"));
         Assert.Equal(1, Play.Heard("caution"));
         Assert.True(Shown("Text-Fuel"));
         panel.Alert(WarningType.DANGER, Warning.WIND);
         Assert.False(Shown("Text-Wind"));
 
+        // Stopped during a lit phase, the icon shows its normal look again.
         Play.Do("wait 0.5");
         panel.Stop();
         Play.Do("wait 0.1");
         Assert.False(Shown("Text-Fuel"));
-        // Once stopped, the next alert flashes at once.
-        panel.Alert(WarningType.DANGER, Warning.WIND);
-        Assert.Equal("DangerLit", Play.Get<Image>("Danger").sprite.name);
+        Assert.Equal("CautionStd", Look("Caution"));
+        // Once stopped, the next alert flashes at once, lit and back.
+        panel.Alert(WarningType.CAUTION, Warning.WIND);
+        Assert.Equal("CautionLit", Look("Caution"));
         Assert.True(Shown("Text-Wind"));
+        Play.Do("wait 0.25");
+        Assert.Equal("CautionStd", Look("Caution"));
     }
 }
