@@ -106,16 +106,13 @@ public class FireController : MonoBehaviour
 
 		if (_fireObjects == null)
 		{
-			// Spread fires are collected separately and added after the loop. Adding to
-			// _fireObjects inside the foreach would throw InvalidOperationException.
+			// The loop walks a copy of the list, so each spread fire joins _fireObjects at once and
+			// PositionIsOccupied sees it for the rest of the check.
 			_fireObjects = new List<GameObject>();
 		}
 
-		// List to store the new fires that are spread
-		List<GameObject> newFireObjects = new List<GameObject>();
-
 		// Iterate over the fire objects in the list
-		foreach (GameObject fireObject in _fireObjects)
+		foreach (GameObject fireObject in _fireObjects.ToArray())
 		{
 			// Fires put out by water or a drop stay in the list as destroyed entries, so they are
 			// skipped, as PositionIsOccupied does.
@@ -138,13 +135,11 @@ public class FireController : MonoBehaviour
 				if (!PositionIsOccupied(spreadPosition))
 				{
 					GameObject newFireObject = Instantiate(fireYellow, spreadPosition, Quaternion.identity);
-					newFireObjects.Add(newFireObject);
+					_fireObjects.Add(newFireObject);
 					newFireObject.transform.SetParent(fireContainer.transform);
 				}
 			}
 		}
-
-		_fireObjects.AddRange(newFireObjects);
 	}
 
 

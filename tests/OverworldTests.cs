@@ -66,6 +66,10 @@ public class OverworldTests
         Play.Do("wait 10");
         // The first fire's northern spot is taken, so only the second spreads.
         Assert.Equal(new Vector3(577, 764, -1), Assert.Single(Play.Fires.Skip(2)).transform.position);
+
+        // Nor does a spot taken earlier in the same check: no two fires ever share one.
+        Play.Run(120, 0.5f);
+        Assert.Equal(Play.Fires.Length, Play.Fires.Select(f => f.transform.position).Distinct().Count());
     }
 
     [Fact]
