@@ -35,9 +35,6 @@ public class FireController : MonoBehaviour
 		// exists after a scene change.
 		DontDestroyOnLoad(fireContainer);
 		
-		// Find the townColliders, used as the hitbox for when fire should spawn
-		townColliders = GameObject.Find("TownColliders");
-
 		_fireObjects = new List<GameObject>();
 
 		GameObject warningZonesParent = GameObject.Find("WarningZones");
@@ -165,6 +162,9 @@ public class FireController : MonoBehaviour
 	// Gets a random position within an inclusive range
 	private Vector3 GetRandomPosition()
 	{
+		// Find the townColliders, used as the hitbox for when fire should spawn. They are found
+		// for each new fire, as GameView is rebuilt after every drop.
+		townColliders = GameObject.Find("TownColliders");
 		// At most 10 attempts, so a crowded map cannot stall the frame.
 		for (int i = 0; i < 10; i++)
 		{   // Random point inside the bounds

@@ -34,7 +34,6 @@ public class FireObject : MonoBehaviour
     private void Start()
     {
         _spriteRenderer = GetComponent<SpriteRenderer>();
-        text = GameObject.Find("Text-Burn").GetComponent<TextMeshProUGUI>();
         // Starting heat comes from the sprite placed in the scene: 1500 for FireRed, 800 for
         // FireOrange, 500 for anything else. The assigned sprite assets must keep these exact
         // names.
@@ -232,10 +231,11 @@ public class FireObject : MonoBehaviour
     /// <summary>
     /// Flash pattern: on 0.1 s, off 0.1 s, on 0.2 s, off 0.1 s, then on for 5 s. WaitForSeconds
     /// uses scaled time, so the pattern freezes while timeScale is 0. All fires write to the same
-    /// text object.
+    /// text object, found at each flash, as GameView is rebuilt after every drop.
     /// </summary>
     IEnumerator FlashText(string message)
     {
+        text = GameObject.Find("Text-Burn").GetComponent<TextMeshProUGUI>();
         text.text = message;
         text.enabled = true;
         

@@ -44,11 +44,23 @@ public class OverworldTests
         Assert.True(triangle.transform.Find("Arrow").gameObject.activeSelf);
         Assert.InRange(Camera.main.WorldToViewportPoint(triangle.transform.position).y, 0, 1);
 
+        void AssertFarFromTheTowns(GameObject fire)
+        {
+            foreach (Transform town in GameObject.Find("TownColliders").transform)
+                Assert.True(Vector3.Distance(town.position, fire.transform.position) >= 200);
+        }
         Play.Do("wait 60");
-        var fire = Assert.Single(Play.Fires, f => Vector3.Distance(f.transform.position, first.transform.position) > 100);
-        foreach (Transform town in GameObject.Find("TownColliders").transform)
-            Assert.True(Vector3.Distance(town.position, fire.transform.position) >= 200);
+        AssertFarFromTheTowns(Assert.Single(Play.Fires, f => Vector3.Distance(f.transform.position, first.transform.position) > 100));
         Assert.Equal(2, Play.Heard("newfire[123]"));
+
+        // Also once GameView is rebuilt, as on a return from a drop.
+        SceneManager.LoadScene("GameView");
+        for (int i = 0; i < 10; i++)
+        {
+            Service.Instance.fireController._fireObjects.Clear();
+            Play.Run(60, 0.5f);
+            AssertFarFromTheTowns(Assert.Single(Play.Fires));
+        }
     }
 
     [Fact]
@@ -257,6 +269,14 @@ public class OverworldTests
         // The next spread goes east onto Ashford, though a put-out fire is still listed.
         Assert.Equal(new Vector3(589, 740, -1), Play.Fires[1].transform.position);
         var text = Play.Get<TextMeshProUGUI>("Text-Burn");
+        Assert.True(text.enabled);
+        Assert.Equal("ASHFORD IS BURNING. MAY GOD HELP ANYONE WHO STAYED BEHIND.", text.text);
+
+        // Once GameView is rebuilt, as on a return from a drop, the fire touches the new town and
+        // flashes on the new text.
+        SceneManager.LoadScene("GameView");
+        Play.Do("wait 0.1");
+        text = Play.Get<TextMeshProUGUI>("Text-Burn");
         Assert.True(text.enabled);
         Assert.Equal("ASHFORD IS BURNING. MAY GOD HELP ANYONE WHO STAYED BEHIND.", text.text);
     }
