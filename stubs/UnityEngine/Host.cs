@@ -93,8 +93,8 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
             foreach (var call in invokes.Where(i => time >= i.at - 1e-6).ToArray())
             {
-                invokes.Remove(call);
-                if (!call.owner.destroyed) Send(call.owner, call.method);
+                // A call cancelled by an earlier one of this frame is no longer listed and is skipped.
+                if (invokes.Remove(call) && !call.owner.destroyed) Send(call.owner, call.method);
             }
             ForEachStarted("LateUpdate");
 
