@@ -103,12 +103,12 @@ public class FireController : MonoBehaviour
 
 		if (_fireObjects == null)
 		{
-			// The loop walks a copy of the list, so each spread fire joins _fireObjects at once and
-			// PositionIsOccupied sees it for the rest of the check.
 			_fireObjects = new List<GameObject>();
 		}
 
 		// Iterate over the fire objects in the list
+		// The loop walks a copy of the list, so each spread fire joins _fireObjects at once and
+		// PositionIsOccupied sees it for the rest of the check.
 		foreach (GameObject fireObject in _fireObjects.ToArray())
 		{
 			// Fires put out by water or a drop stay in the list as destroyed entries, so they are
