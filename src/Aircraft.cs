@@ -57,6 +57,7 @@ public abstract class Aircraft : MonoBehaviour
     [SerializeField] private TerrainManager terrainManager;
     private DropState state;
     private bool hasCrashed = false;
+    private bool hasFinished = false;
     private Image payloadImage;
     private bool firstDropRelease = true;
     protected float stallSpeed;
@@ -343,12 +344,23 @@ public abstract class Aircraft : MonoBehaviour
     }
 
     /// <summary>
-    /// Any trigger contact ends the run after 2 seconds; the fires are then judged by their summed
-    /// alpha.
+    /// The first trigger contact ends the run after 2 seconds; the fires are then judged by their
+    /// summed alpha, unless the aircraft has crashed by then.
     /// </summary>
     private IEnumerator OnTriggerEnter2D(Collider2D other)
     {
+        if (hasFinished || hasCrashed)
+        {
+            yield break;
+        }
+        hasFinished = true;
+
         yield return new WaitForSeconds(2);
+
+        if (hasCrashed)
+        {
+            yield break;
+        }
 
         rb.bodyType = RigidbodyType2D.Static;
 

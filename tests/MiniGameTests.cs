@@ -131,6 +131,9 @@ public class MiniGameTests
         Play.Do("key D", "wait 4");
         Assert.Equal(1, Play.Get<CanvasGroup>("Canvas-Crash").alpha);
         Assert.Equal(1, Play.Heard("crash[123]"));
+        // A wreck that still flies on through the finish is not judged as well.
+        Play.Do("up D", "key A", "wait 2", "up A", "wait 12");
+        Assert.Equal(0, Play.Get<CanvasGroup>("Canvas-Fail").alpha + Play.Get<CanvasGroup>("Canvas-Success").alpha);
     }
 
     [Fact]
