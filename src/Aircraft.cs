@@ -101,13 +101,14 @@ public abstract class Aircraft : MonoBehaviour
         UpdateUI();
         MoveAircraft();
 
-        // Holding Space restarts emission every frame; only the release frame stops it, so
-        // StopDrop plays its sound once per release.
-        if (Input.GetKey(KeyCode.Space))
+        // Holding Space restarts emission every frame while payload is left; the first frame
+        // without it, on release or once the payload is empty, stops it, so StopDrop plays its
+        // sound once per release.
+        if (Input.GetKey(KeyCode.Space) && Service.Instance.gameManager.activePayload > 0)
         {
             StartDrop();
         }
-        else if (Input.GetKeyUp(KeyCode.Space))
+        else if (startEmissionModule.enabled)
         {
             StopDrop();
         }
@@ -119,11 +120,10 @@ public abstract class Aircraft : MonoBehaviour
             Crash();
         }
 
-        // Payload drains one unit per second of emission, with no lower bound here, so it can go
-        // below zero.
+        // Payload drains one unit per second of emission, down to zero.
         if (startParticles.isEmitting || continueParticles.isEmitting)
         {
-            Service.Instance.gameManager.activePayload -= Time.deltaTime;
+            Service.Instance.gameManager.activePayload = Mathf.Max(0, Service.Instance.gameManager.activePayload - Time.deltaTime);
             payloadImage.fillAmount = Service.Instance.gameManager.activePayload / 100f;
         }
     }

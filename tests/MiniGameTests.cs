@@ -97,6 +97,13 @@ public class MiniGameTests
         Assert.All(Play.Patches, p => Assert.Equal(0, p.alpha));
         // One payload unit a second for the 11.1 s held.
         Assert.Equal(0.889f, GameObject.Find("AW139M").transform.Find("Payload").GetComponent<Image>().fillAmount, 2);
+        // Held past the last of the payload, the drop stops at zero.
+        Play.Game.activePayload = 0.5f;
+        Play.Do("key Space", "wait 1");
+        Assert.Equal(0, Play.Game.activePayload);
+        Assert.Equal(2, Play.Heard("dropstop"));
+        Play.Do("up Space", "wait 0.1");
+        Assert.Equal(2, Play.Heard("dropstop"));
     }
 
     [Fact]

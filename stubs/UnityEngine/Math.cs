@@ -183,7 +183,7 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
         public static float Abs(float f) => MathF.Abs(f);
         public static float Min(float a, float b) => MathF.Min(a, b);
-        internal static float Max(float a, float b) => MathF.Max(a, b);
+        public static float Max(float a, float b) => MathF.Max(a, b);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
