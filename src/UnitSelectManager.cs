@@ -859,8 +859,10 @@ public class UnitSelectManager : MonoBehaviour
          // Clamp the final drop position based on max distance
          float finalDistance = Mathf.Clamp(Vector3.Distance(transform.position, closestPoint), minDropDistance, maxDropDistance);
          // The point is rescaled along the line from the unit. It can leave the path when
-         // minDropDistance forces it farther out than the projected point.
-         dropPosition = transform.position + (closestPoint - transform.position).normalized * finalDistance;
+         // minDropDistance forces it farther out than the projected point. With the cursor behind
+         // the unit the closest point is the unit itself, so the line toward the target is used.
+         Vector3 direction = (closestPoint == transform.position ? path[1] : closestPoint) - transform.position;
+         dropPosition = transform.position + direction.normalized * finalDistance;
          
          // Update the ellipsis position
          if (!dropLocked)

@@ -163,6 +163,10 @@ public class UnitTests
         Assert.Equal(80, Vector2.Distance(unit.transform.position, marker.position), 0);
         Play.Do("move 1000 1500", "wait 0.1");
         Assert.Equal(999, Vector2.Distance(unit.transform.position, marker.position), 0);
+        // The pointer behind the unit keeps the marker 80 ahead on the route.
+        Play.Do($"move {p.x - (1000 - p.x) * 100 / length} {p.y - (1500 - p.y) * 100 / length}", "wait 0.1");
+        Assert.Equal(80, Vector2.Distance(unit.transform.position, marker.position), 0);
+        Assert.True(marker.position.y > unit.transform.position.y);
     }
 
     [Fact]
