@@ -18,6 +18,7 @@ public class TutorialScreen : MonoBehaviour
     List<string> messages = new List<string>();
     TextMeshProUGUI text;
     bool isWriting;
+    Coroutine writing;
     Canvas blockerCanvas;
     Button button;
 
@@ -130,7 +131,7 @@ public class TutorialScreen : MonoBehaviour
 
             isWriting = true;
 
-            StartCoroutine(IncreaseMaxWords());
+            writing = StartCoroutine(IncreaseMaxWords());
         }
         else
         {
@@ -296,9 +297,8 @@ public class TutorialScreen : MonoBehaviour
     private void ForceComplete()
     {
         isWriting = false;
-        StopCoroutine(IncreaseMaxWords());
-        // With every character visible, the reveal loop's condition fails on its next tick, and it
-        // exits and clears isWriting.
+        // The reveal loop is stopped, so it cannot run on into the next message.
+        StopCoroutine(writing);
         text.maxVisibleCharacters = text.text.Length;
     }
 
