@@ -36,7 +36,12 @@ public class WindController : MonoBehaviour
     void Awake()
     {
         print("WIND AWAKE");
-        audioSource = gameObject.AddComponent<AudioSource>();
+        // Awake runs again on every GameView load, so the source is added only the first time.
+        audioSource = GetComponent<AudioSource>();
+        if (audioSource == null)
+        {
+            audioSource = gameObject.AddComponent<AudioSource>();
+        }
         longBeep = Resources.Load<AudioClip>("Sound/Overworld/Effects/LongBeep");
 
         windDotLit = Resources.Load<Sprite>("Art/Sprites/UI Buttons/Game/windDotLit");

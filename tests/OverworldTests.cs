@@ -141,8 +141,8 @@ public class OverworldTests
         var dots = GameObject.Find("WindDots").transform;
         for (int i = 0; i < 8; i++)
             Assert.Equal(i == (int)wind.currentDirection ? "windDotLit" : "windDotStd", dots.GetChild(i).GetComponent<Image>().sprite.name);
-        // Two beeps as the dial is first found, one for the change.
-        Assert.Equal(3, Play.Heard("LongBeep"));
+        // One beep as the dial is first found, one for the change.
+        Assert.Equal(2, Play.Heard("LongBeep"));
         Play.Do("wait 0.2");
         Assert.False(dots.GetChild((int)wind.currentDirection).gameObject.activeSelf);
         Play.Do("wait 0.25");
