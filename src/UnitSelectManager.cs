@@ -118,10 +118,9 @@ public class UnitSelectManager : MonoBehaviour
         lineRenderer.endWidth = 0.5f;
         lineRenderer.positionCount = 2;
         lineRenderer.material = lineMaterial;
-        // Color takes 0–1 floats, so these components are well above 1 and the colour is not
-        // clamped to that range here.
-        lineRenderer.startColor = new Color(242, 197, 73);
-        lineRenderer.endColor = new Color(242, 197, 73);
+        // Color takes 0–1 floats, so the gold's byte components are divided by 255.
+        lineRenderer.startColor = new Color(242 / 255f, 197 / 255f, 73 / 255f);
+        lineRenderer.endColor = new Color(242 / 255f, 197 / 255f, 73 / 255f);
         lineRenderer.loop = false;
 
         // Create a child GameObject to manage the circle renderer
@@ -134,8 +133,8 @@ public class UnitSelectManager : MonoBehaviour
         // this value.
         circleRenderer.positionCount = 500;
         circleRenderer.material = lineMaterial;
-        circleRenderer.startColor = new Color(242, 197, 73);
-        circleRenderer.endColor = new Color(242, 197, 73);
+        circleRenderer.startColor = new Color(242 / 255f, 197 / 255f, 73 / 255f);
+        circleRenderer.endColor = new Color(242 / 255f, 197 / 255f, 73 / 255f);
         circleRenderer.loop = true;
 
         // Audio sources
