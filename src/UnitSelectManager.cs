@@ -889,8 +889,9 @@ public class UnitSelectManager : MonoBehaviour
      void Drop()
      {
       
-         // Check if dropEllipsisInstance exists
-         if (dropEllipsisInstance != null)
+         // Check if dropEllipsisInstance exists and is not already dropping, as its collider is on
+         // while a drop runs
+         if (dropEllipsisInstance != null && !capsuleCollider2D.enabled)
          {
              // Records on the game manager which unit is dropping and its current payload.
              Service.Instance.gameManager.activeUnit = gameObject.name;
@@ -916,6 +917,7 @@ public class UnitSelectManager : MonoBehaviour
 
          // Perform the drop actions
          isDropping = false;
+         dropLocked = false;
 
          // Destroy the ellipsis instance
          Destroy(dropEllipsisInstance);
