@@ -28,7 +28,7 @@ public class AW139 : Aircraft
         var obj2 = new GameObject("TurbulenceAudioSource");
         src2 = obj2.AddComponent<AudioSource>();
 
-        src2.clip = (AudioClip)Resources.Load<AudioClip>("Sound/MiniGame/turb");
+        src2.clip = Resources.Load<AudioClip>("Sound/MiniGame/turb");
         src2.playOnAwake = false;
         src2.loop = true;
         src2.volume = 0.75f;

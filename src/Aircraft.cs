@@ -87,8 +87,8 @@ public abstract class Aircraft : MonoBehaviour
         continueEmmisionModule = continueParticles.emission;
         continueEmmisionModule.enabled = false;
 
-        dropStart = (AudioClip)Resources.Load<AudioClip>("Sound/MiniGame/dropstart");
-        dropStop = (AudioClip)Resources.Load<AudioClip>("Sound/MiniGame/dropstop");
+        dropStart = Resources.Load<AudioClip>("Sound/MiniGame/dropstart");
+        dropStop = Resources.Load<AudioClip>("Sound/MiniGame/dropstop");
 
         payloadImage = transform.Find("Payload").GetComponent<Image>();
         // activePayload runs on a 0 to 100 scale, so 50 fills half the payload bar.
@@ -253,10 +253,10 @@ public abstract class Aircraft : MonoBehaviour
     /// </summary>
     private void UpdateBracketRotation(float z)
     {
-        gameObject.transform.GetChild(0).transform.localRotation = Quaternion.Euler(0f, 0f, -z);
-        gameObject.transform.GetChild(1).transform.localRotation = Quaternion.Euler(0f, 0f, -z);
-        gameObject.transform.GetChild(4).transform.localRotation = Quaternion.Euler(0f, 0f, -z);
-        gameObject.transform.GetChild(5).transform.localRotation = Quaternion.Euler(0f, 0f, -z);
+        gameObject.transform.GetChild(0).localRotation = Quaternion.Euler(0f, 0f, -z);
+        gameObject.transform.GetChild(1).localRotation = Quaternion.Euler(0f, 0f, -z);
+        gameObject.transform.GetChild(4).localRotation = Quaternion.Euler(0f, 0f, -z);
+        gameObject.transform.GetChild(5).localRotation = Quaternion.Euler(0f, 0f, -z);
     }
 
     /// <summary>

@@ -329,7 +329,7 @@ public class FireController : MonoBehaviour
 					arrowTransform.gameObject.SetActive(true);
 
 					// Calculate the direction from the triangle to the fire
-					Vector2 direction = (Vector2)(firePosition - obj.transform.position).normalized;
+					Vector2 direction = (firePosition - obj.transform.position).normalized;
 
 					// Calculate the angle based on the direction
 					float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 90f;

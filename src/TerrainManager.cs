@@ -86,7 +86,7 @@ public class TerrainManager : MonoBehaviour
                     isHighAlpha = randomValue >= 0.8f;
                 }
 
-                GameObject newObj = Instantiate(terrainPrefab, parentCanvas.transform);
+                GameObject newObj = Instantiate(terrainPrefab, parentCanvas);
                 objects.Add(newObj);
                 
                 Image image = newObj.GetComponent<Image>();

@@ -50,12 +50,12 @@ public class TutorialScreen : MonoBehaviour
         videoPlayer.isLooping = true;
         videoPlayer.playOnAwake = false;
 
-        FullBlock = GameObject.Find("FullBlock").GetComponent<CanvasGroup>(); ;
-        UIBlock = GameObject.Find("UIBlock").GetComponent<CanvasGroup>(); ;
-        ClockBlock = GameObject.Find("ClockBlock").GetComponent<CanvasGroup>(); ;
-        WindBlock = GameObject.Find("WindBlock").GetComponent<CanvasGroup>(); ;
-        UnitBlock = GameObject.Find("UnitBlock").GetComponent<CanvasGroup>(); ;
-        WarningBlock = GameObject.Find("WarningBlock").GetComponent<CanvasGroup>(); ;
+        FullBlock = GameObject.Find("FullBlock").GetComponent<CanvasGroup>();
+        UIBlock = GameObject.Find("UIBlock").GetComponent<CanvasGroup>();
+        ClockBlock = GameObject.Find("ClockBlock").GetComponent<CanvasGroup>();
+        WindBlock = GameObject.Find("WindBlock").GetComponent<CanvasGroup>();
+        UnitBlock = GameObject.Find("UnitBlock").GetComponent<CanvasGroup>();
+        WarningBlock = GameObject.Find("WarningBlock").GetComponent<CanvasGroup>();
 
         // The typewriter clip loops on its own new GameObject, and Update starts or stops it to
         // follow isWriting.
@@ -135,7 +135,7 @@ public class TutorialScreen : MonoBehaviour
         }
         else
         {
-            Finish() ;
+            Finish();
         }
     }
 

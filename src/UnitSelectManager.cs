@@ -701,7 +701,7 @@ public class UnitSelectManager : MonoBehaviour
     IEnumerator Crash()
     {
         // Looking at its own position leaves the rotation effectively unchanged.
-        transform.LookAt(this.gameObject.transform.position);
+        transform.LookAt(transform.position);
         isMoving = false;
         audioSources[0].PlayOneShot(explosion);
         yield return new WaitForSeconds(2f);
