@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class AW139 : Aircraft
 {
-    private AudioSource src;
-    private AudioSource src2;
+    private AudioSource ambientSource;
+    private AudioSource turbulenceSource;
 
     protected override void Start()
     {
@@ -17,21 +17,19 @@ public class AW139 : Aircraft
         effectAudio = new GameObject("EffectAudioSource").AddComponent<AudioSource>();
         effectAudio.volume = 0.25f;
 
-        var obj = new GameObject("AmbientAudioSource");
-        src = obj.AddComponent<AudioSource>();
+        ambientSource = new GameObject("AmbientAudioSource").AddComponent<AudioSource>();
 
-        src.playOnAwake = false;
-        src.clip = this.ambient;
-        src.loop = true;
-        src.volume = 0.75f;
+        ambientSource.playOnAwake = false;
+        ambientSource.clip = this.ambient;
+        ambientSource.loop = true;
+        ambientSource.volume = 0.75f;
         
-        var obj2 = new GameObject("TurbulenceAudioSource");
-        src2 = obj2.AddComponent<AudioSource>();
+        turbulenceSource = new GameObject("TurbulenceAudioSource").AddComponent<AudioSource>();
 
-        src2.clip = Resources.Load<AudioClip>("Sound/MiniGame/turb");
-        src2.playOnAwake = false;
-        src2.loop = true;
-        src2.volume = 0.75f;
+        turbulenceSource.clip = Resources.Load<AudioClip>("Sound/MiniGame/turb");
+        turbulenceSource.playOnAwake = false;
+        turbulenceSource.loop = true;
+        turbulenceSource.volume = 0.75f;
     }
 
     protected override void Update()
@@ -44,13 +42,13 @@ public class AW139 : Aircraft
             return;
         }
 
-        if (!src.isPlaying)
+        if (!ambientSource.isPlaying)
         {
-            src.Play();
+            ambientSource.Play();
         }
-        if (!src2.isPlaying)
+        if (!turbulenceSource.isPlaying)
         {
-            src2.Play();
+            turbulenceSource.Play();
         }
     }
 }

@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class P3 : Aircraft
 {
-    private AudioSource src;
-    private AudioSource src2;
+    private AudioSource ambientSource;
+    private AudioSource turbulenceSource;
 
     protected override void Start()
     {
@@ -17,22 +17,20 @@ public class P3 : Aircraft
         effectAudio = new GameObject("EffectAudioSource").AddComponent<AudioSource>();
         effectAudio.volume = 0.25f;
 
-        var obj = new GameObject("AmbientAudioSource");
-        src = obj.AddComponent<AudioSource>();
+        ambientSource = new GameObject("AmbientAudioSource").AddComponent<AudioSource>();
 
-        src.clip = this.ambient;
-        src.loop = true;
-        src.playOnAwake = false;
-        src.volume = 0.75f;
+        ambientSource.clip = this.ambient;
+        ambientSource.loop = true;
+        ambientSource.playOnAwake = false;
+        ambientSource.volume = 0.75f;
 
 
-        var obj2 = new GameObject("TurbulenceAudioSource");
-        src2 = obj2.AddComponent<AudioSource>();
+        turbulenceSource = new GameObject("TurbulenceAudioSource").AddComponent<AudioSource>();
 
-        src2.clip = Resources.Load<AudioClip>("Sound/MiniGame/turb");
-        src2.loop = true;
-        src2.playOnAwake = false;
-        src2.volume = 0.75f;
+        turbulenceSource.clip = Resources.Load<AudioClip>("Sound/MiniGame/turb");
+        turbulenceSource.loop = true;
+        turbulenceSource.playOnAwake = false;
+        turbulenceSource.volume = 0.75f;
     }
 
     protected override void Update()
@@ -44,13 +42,13 @@ public class P3 : Aircraft
             return;
         }
 
-        if (!src.isPlaying)
+        if (!ambientSource.isPlaying)
         {
-            src.Play();
+            ambientSource.Play();
         }
-        if (!src2.isPlaying)
+        if (!turbulenceSource.isPlaying)
         {
-            src2.Play();
+            turbulenceSource.Play();
         }
     }
 }
