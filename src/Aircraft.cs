@@ -51,7 +51,7 @@ public abstract class Aircraft : MonoBehaviour
     [SerializeField] private ParticleSystem startParticles;
     private ParticleSystem.EmissionModule startEmissionModule;
     [SerializeField] private ParticleSystem continueParticles;
-    private ParticleSystem.EmissionModule continueEmmisionModule;
+    private ParticleSystem.EmissionModule continueEmissionModule;
 
     [Header("Misc")]
     [SerializeField] private TerrainManager terrainManager;
@@ -84,8 +84,8 @@ public abstract class Aircraft : MonoBehaviour
         startEmissionModule = startParticles.emission;
         startEmissionModule.enabled = false;
 
-        continueEmmisionModule = continueParticles.emission;
-        continueEmmisionModule.enabled = false;
+        continueEmissionModule = continueParticles.emission;
+        continueEmissionModule.enabled = false;
 
         dropStart = Resources.Load<AudioClip>("Sound/MiniGame/dropstart");
         dropStop = Resources.Load<AudioClip>("Sound/MiniGame/dropstop");
@@ -131,7 +131,7 @@ public abstract class Aircraft : MonoBehaviour
     private void StopDrop()
     {
         startEmissionModule.enabled = false;
-        continueEmmisionModule.enabled = false;
+        continueEmissionModule.enabled = false;
 
         effectAudio.Stop();
         effectAudio.PlayOneShot(dropStop);
@@ -140,7 +140,7 @@ public abstract class Aircraft : MonoBehaviour
     private void StartDrop()
     {
         startEmissionModule.enabled = true;
-        continueEmmisionModule.enabled = true;
+        continueEmissionModule.enabled = true;
 
         startParticles.Play();
         continueParticles.Play();
@@ -198,9 +198,9 @@ public abstract class Aircraft : MonoBehaviour
         }
     }
 
-    private void Slow(float f)
+    private void Slow(float divisor)
     {
-        speed -= speedCoefficient / f * Time.deltaTime;
+        speed -= speedCoefficient / divisor * Time.deltaTime;
 
         if (speed < minSpeed)
         {
@@ -208,9 +208,9 @@ public abstract class Aircraft : MonoBehaviour
         }
     }
 
-    private void SpeedUp(float f)
+    private void SpeedUp(float divisor)
     {
-        speed += speedCoefficient / f * Time.deltaTime;
+        speed += speedCoefficient / divisor * Time.deltaTime;
 
         if (speed > maxSpeed)
         {
@@ -219,13 +219,13 @@ public abstract class Aircraft : MonoBehaviour
     }
 
     /// <summary>
-    /// f divides the rate and g sets the direction, +1 nose up and -1 nose down.
+    /// divisor divides the rate and direction is +1 nose up and -1 nose down.
     /// </summary>
-    private void Pitch(float f, float g)
+    private void Pitch(float divisor, float direction)
     {
         float max = 45;
         float min = -45;
-        float z = transform.eulerAngles.z + pitchCoefficient / f * Time.deltaTime * g;
+        float z = transform.eulerAngles.z + pitchCoefficient / divisor * Time.deltaTime * direction;
 
         // eulerAngles.z is in 0 to 360, so 350 is turned into -10 before clamping to plus or minus
         // 45 degrees.
