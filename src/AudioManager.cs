@@ -48,10 +48,10 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/dropstart3"));
         // The int overload of Random.Range excludes its max, so one of the three clips is picked
         // at random.
-        int child = Random.Range(0, options.Count);
+        int index = Random.Range(0, options.Count);
         // Queued rather than played, to wait its turn behind earlier lines. The same applies to
         // each Play method below.
-        queue.Enqueue(options[child]);
+        queue.Enqueue(options[index]);
     }
 
     public void PlayGoodDrop()
@@ -61,8 +61,8 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/gooddrop1"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/gooddrop2"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/gooddrop3"));
-        int child = Random.Range(0, options.Count);
-        queue.Enqueue(options[child]);
+        int index = Random.Range(0, options.Count);
+        queue.Enqueue(options[index]);
     }
 
     public void PlayBadDrop()
@@ -72,8 +72,8 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/baddrop1"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/baddrop2"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/baddrop3"));
-        int child = Random.Range(0, options.Count);
-        queue.Enqueue(options[child]);
+        int index = Random.Range(0, options.Count);
+        queue.Enqueue(options[index]);
     }
 
     public void PlayCrashDrop()
@@ -83,8 +83,8 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/crash1"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/crash2"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/crash3"));
-        int child = Random.Range(0, options.Count);
-        queue.Enqueue(options[child]);
+        int index = Random.Range(0, options.Count);
+        queue.Enqueue(options[index]);
     }
 
     public void PlayDropRelease()
@@ -94,8 +94,8 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/droprelease1"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/droprelease2"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/droprelease3"));
-        int child = Random.Range(0, options.Count);
-        queue.Enqueue(options[child]);
+        int index = Random.Range(0, options.Count);
+        queue.Enqueue(options[index]);
     }
 
     public void PlayNewFire()
@@ -105,7 +105,7 @@ public class AudioManager : MonoBehaviour
         options.Add(Resources.Load<AudioClip>("Sound/VO/newfire1"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/newfire2"));
         options.Add(Resources.Load<AudioClip>("Sound/VO/newfire3"));
-        int child = Random.Range(0, options.Count);
-        queue.Enqueue(options[child]);
+        int index = Random.Range(0, options.Count);
+        queue.Enqueue(options[index]);
     }
 }

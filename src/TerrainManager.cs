@@ -94,12 +94,12 @@ public class TerrainManager : MonoBehaviour
                 image.sprite = selectedSprite;
                 image.SetNativeSize();
 
-                RectTransform con = newObj.GetComponent<RectTransform>();
-                con.anchoredPosition3D = startPosition + new Vector3(j * terrainSpacing, 0, 0);
+                RectTransform rectTransform = newObj.GetComponent<RectTransform>();
+                rectTransform.anchoredPosition3D = startPosition + new Vector3(j * terrainSpacing, 0, 0);
 
                 // Patches past x 1900 are destroyed, but the rest of the loop still runs on that
                 // object in this frame.
-                if (con.anchoredPosition3D.x > 1900)
+                if (rectTransform.anchoredPosition3D.x > 1900)
                 {
                     objects.Remove(newObj);
                     Destroy(newObj);

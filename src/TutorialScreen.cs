@@ -131,7 +131,7 @@ public class TutorialScreen : MonoBehaviour
 
             isWriting = true;
 
-            writing = StartCoroutine(IncreaseMaxWords());
+            writing = StartCoroutine(IncreaseMaxVisibleCharacters());
         }
         else
         {
@@ -139,7 +139,7 @@ public class TutorialScreen : MonoBehaviour
         }
     }
 
-    IEnumerator IncreaseMaxWords()
+    IEnumerator IncreaseMaxVisibleCharacters()
     {
         // Reveals one character every 0.05 s of real time, so a 100-character message takes 5 s.
         while (text.maxVisibleCharacters < text.text.Length)
