@@ -43,14 +43,12 @@ public class TerrainComponent : MonoBehaviour
     {
         GameObject particleObj = Instantiate(particlePrefab, transform);
 
-        RectTransform rt = GetComponent<RectTransform>();
-
         // z of -1 places the stuck particle in front of the patch.
         Vector3 randomPosition = new Vector3(
-            Random.Range(rt.rect.xMin, rt.rect.xMax), 
-            Random.Range(rt.rect.yMin, rt.rect.yMax),
+            Random.Range(rectTransform.rect.xMin, rectTransform.rect.xMax), 
+            Random.Range(rectTransform.rect.yMin, rectTransform.rect.yMax),
             -1f);
-        particleObj.transform.position = rt.TransformPoint(randomPosition);
+        particleObj.transform.position = rectTransform.TransformPoint(randomPosition);
 
         particleObj.GetComponent<SpriteRenderer>().sortingOrder = 2;
     }

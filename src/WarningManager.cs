@@ -115,23 +115,23 @@ public class WarningManager : MonoBehaviour
     /// Blinks the lit sprite, then holds a 3 s cooldown. The total time before a new alert can
     /// start is about 4.3 s.
     /// </summary>
-    IEnumerator Flash(GameObject gObject, Sprite sprite, AudioClip clip)
+    IEnumerator Flash(GameObject icon, Sprite litSprite, AudioClip clip)
     {
         print("coroutine started");
-        Sprite defaultS = gObject.GetComponent<Image>().sprite;
-        gObject.GetComponent<Image>().sprite = sprite;
+        Sprite defaultSprite = icon.GetComponent<Image>().sprite;
+        icon.GetComponent<Image>().sprite = litSprite;
         audioSource.PlayOneShot(clip);
         yield return new WaitForSeconds(.2f);
-        gObject.GetComponent<Image>().sprite = defaultS;
+        icon.GetComponent<Image>().sprite = defaultSprite;
         yield return new WaitForSeconds(.2f);
-        gObject.GetComponent<Image>().sprite = sprite;
+        icon.GetComponent<Image>().sprite = litSprite;
         yield return new WaitForSeconds(.2f);
-        gObject.GetComponent<Image>().sprite = defaultS;
+        icon.GetComponent<Image>().sprite = defaultSprite;
         yield return new WaitForSeconds(.2f);
-        gObject.GetComponent<Image>().sprite = sprite;
+        icon.GetComponent<Image>().sprite = litSprite;
         yield return new WaitForSeconds(.5f);
         audioSource.PlayOneShot(clickOff);
-        gObject.GetComponent<Image>().sprite = defaultS;
+        icon.GetComponent<Image>().sprite = defaultSprite;
         yield return new WaitForSeconds(3);
         coroutineStarted = false;
         isAlerting = false;

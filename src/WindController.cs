@@ -139,25 +139,24 @@ public class WindController : MonoBehaviour
     private void NewSpeed()
     {
         // The bounds use the int overload, so each offset is 8 to 11.
-        int newSpeed = currentSpeed - Random.Range(8, 12);
-        int newSpeed2 = currentSpeed + Random.Range(8, 12);
+        int lowestSpeed = currentSpeed - Random.Range(8, 12);
+        int highestSpeed = currentSpeed + Random.Range(8, 12);
         // Abs keeps the speed non-negative. From 5, a range of about -5 to 15 is possible, and -3
         // becomes 3.
-        int newWindSpeed = System.Math.Abs(Random.Range(newSpeed, newSpeed2));
-        currentSpeed = newWindSpeed;
+        currentSpeed = System.Math.Abs(Random.Range(lowestSpeed, highestSpeed));
     }
 
     /// <summary>
     /// Blinks the dot at 0.25 s on and 0.25 s off until StopAllCoroutines is called.
     /// </summary>
-    private IEnumerator DotFlash(GameObject gameObject)
+    private IEnumerator DotFlash(GameObject dot)
     {
         while(true)
         {
             yield return new WaitForSeconds(.25f);
-            gameObject.SetActive(false);
+            dot.SetActive(false);
             yield return new WaitForSeconds(.25f);
-            gameObject.SetActive(true);
+            dot.SetActive(true);
         }
     }
 
