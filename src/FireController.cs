@@ -184,11 +184,11 @@ public class FireController : MonoBehaviour
 	// Returns true if a fire is already at this position, false if not
 	private bool PositionIsOccupied(Vector3 position)
 	{
-		foreach (GameObject firePrefab in _fireObjects)
+		foreach (GameObject fire in _fireObjects)
 		{
 			// Null entries are skipped so destroyed fires left in the list do not count. Within
 			// 0.22 units counts as the same spot.
-			if (firePrefab != null && Vector3.Distance(firePrefab.transform.position, position) < 0.22f)
+			if (fire != null && Vector3.Distance(fire.transform.position, position) < 0.22f)
 			{
 				return true;
 			}
@@ -222,11 +222,11 @@ public class FireController : MonoBehaviour
 	{
 		// UpdateTriangle keeps tracking the fire for as long as this flag is true.
 		isFlashingTriangle = true; // Set flag to true
-		GameObject obj = GameObject.Find("WarningTriangle");
-		CanvasGroup cg = obj.GetComponent<CanvasGroup>();
+		GameObject triangle = GameObject.Find("WarningTriangle");
+		CanvasGroup cg = triangle.GetComponent<CanvasGroup>();
 
 		// Start a coroutine to update the position continuously
-		StartCoroutine(UpdateTriangle(obj, firePosition));
+		StartCoroutine(UpdateTriangle(triangle, firePosition));
 
 		// Flash the triangle on and off
 		CanvasGroupDisplayer.Show(cg);
@@ -260,7 +260,7 @@ public class FireController : MonoBehaviour
 
 
 
-	private IEnumerator UpdateTriangle(GameObject obj, Vector3 firePosition)
+	private IEnumerator UpdateTriangle(GameObject triangle, Vector3 firePosition)
 	{
 		// The scene is checked once, on entry. A scene change mid-flash does not stop the loop.
 		if (SceneManager.GetActiveScene().name.Equals("GameView"))
@@ -274,62 +274,62 @@ public class FireController : MonoBehaviour
 			float topPadding = 50f;     // Slight top padding
 
 			// Find the Arrow GameObject within the WarningTriangle
-			Transform arrowTransform = obj.transform.Find("Arrow");
+			Transform arrowTransform = triangle.transform.Find("Arrow");
 
 			// Update the triangle position to match the fire position
 			while (isFlashingTriangle)
 			{
 				// Convert the world position of the fire to viewport space
-				Vector3 firePos = Camera.main.WorldToViewportPoint(firePosition);
+				Vector3 viewportPos = Camera.main.WorldToViewportPoint(firePosition);
 
 				// Check if the fire is within the camera's view
-				if (firePos.x >= 0f && firePos.x <= 1f && firePos.y >= 0f && firePos.y <= 1f && firePos.z > 0f)
+				if (viewportPos.x >= 0f && viewportPos.x <= 1f && viewportPos.y >= 0f && viewportPos.y <= 1f && viewportPos.z > 0f)
 				{
 					// Fire is in view, ensure the triangle is positioned on the fire and arrow is not displayed
-					obj.transform.position = firePosition;
+					triangle.transform.position = firePosition;
 					arrowTransform.gameObject.SetActive(false);
 				}
 				else
 				{
 					// Fire is out of view, position triangle along the edge of the screen and display the arrow
-					Vector3 cameraPos = Camera.main.WorldToScreenPoint(firePosition);
+					Vector3 screenPos = Camera.main.WorldToScreenPoint(firePosition);
 					// Keeps the triangle 15 px inside the screen. This also covers fires behind
 					// the camera.
-					cameraPos.x = Mathf.Clamp(cameraPos.x, 15, Screen.width - 15);
-					cameraPos.y = Mathf.Clamp(cameraPos.y, 15, Screen.height - 15);
+					screenPos.x = Mathf.Clamp(screenPos.x, 15, Screen.width - 15);
+					screenPos.y = Mathf.Clamp(screenPos.y, 15, Screen.height - 15);
 
 					// Add paddings to prevent the triangle from overlapping UI elements
-					if (cameraPos.x <= leftPadding)
+					if (screenPos.x <= leftPadding)
 					{
 						// The padding is added to the clamped coordinate, not set as a minimum. A
 						// point at x = 15 moves to x = 615.
-						cameraPos.x += leftPadding;
+						screenPos.x += leftPadding;
 					}
-					else if (cameraPos.x >= Screen.width - rightPadding)
+					else if (screenPos.x >= Screen.width - rightPadding)
 					{
-						cameraPos.x -= rightPadding;
+						screenPos.x -= rightPadding;
 					}
 
-					if (cameraPos.y <= bottomPadding)
+					if (screenPos.y <= bottomPadding)
 					{
-						cameraPos.y += bottomPadding;
+						screenPos.y += bottomPadding;
 					}
-					else if (cameraPos.y >= Screen.height - topPadding)
+					else if (screenPos.y >= Screen.height - topPadding)
 					{
-						cameraPos.y -= topPadding;
+						screenPos.y -= topPadding;
 					}
 
 					// Convert screen space back to world space
-					Vector3 worldPos = Camera.main.ScreenToWorldPoint(cameraPos);
+					Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenPos);
 					// z is reset to -1 because ScreenToWorldPoint returns the camera plane's
 					// depth, which would put the triangle at the camera.
 					worldPos.z = -1f;
 
-					obj.transform.position = worldPos;
+					triangle.transform.position = worldPos;
 					arrowTransform.gameObject.SetActive(true);
 
 					// Calculate the direction from the triangle to the fire
-					Vector2 direction = (firePosition - obj.transform.position).normalized;
+					Vector2 direction = (firePosition - triangle.transform.position).normalized;
 
 					// Calculate the angle based on the direction
 					float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 90f;
