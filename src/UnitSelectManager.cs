@@ -521,18 +521,18 @@ public class UnitSelectManager : MonoBehaviour
     void UpdateLine()
     {
         // Convert Queue to a List
-        List<Vector2> queueArray = new List<Vector2>(movementQueue);
+        List<Vector2> queuedPoints = new List<Vector2>(movementQueue);
         
         // Update the LineRenderer
-        lineRenderer.positionCount = queueArray.Count + 2;
+        lineRenderer.positionCount = queuedPoints.Count + 2;
         // Index 0 is the unit, index 1 the current target, and queued waypoints follow.
         // positionCount is therefore queue length + 2.
         lineRenderer.SetPosition(0, transform.position);
         lineRenderer.SetPosition(1, targetPosition);
         
-        for (int i = 0; i < queueArray.Count; i++)
+        for (int i = 0; i < queuedPoints.Count; i++)
         {
-            Vector3 linePoint = new Vector3(queueArray[i].x, queueArray[i].y, -1f);
+            Vector3 linePoint = new Vector3(queuedPoints[i].x, queuedPoints[i].y, -1f);
             lineRenderer.SetPosition(i + 2, linePoint);
         }
         
@@ -610,9 +610,9 @@ public class UnitSelectManager : MonoBehaviour
 
     }
 
-    public void SetPayload(float f)
+    public void SetPayload(float newPayload)
     {
-        payload = f;
+        payload = newPayload;
     }
 
     void ForceFuelBarUpdate(int currentBarIndex)
@@ -627,19 +627,19 @@ public class UnitSelectManager : MonoBehaviour
         payloadIndex = currentBarIndex;
     }
         
-    private void EnableFuelBar(int n)
+    private void EnableFuelBar(int count)
     {
         HideBars(0);
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < count; i++)
         {
             fuelBars[i].gameObject.SetActive(true);
         }
     }
 
-    private void EnablePayloadBar(int n)
+    private void EnablePayloadBar(int count)
     {
         HideBars(2);
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < count; i++)
         {
             payloadBars[i].gameObject.SetActive(true);
         }
@@ -649,15 +649,15 @@ public class UnitSelectManager : MonoBehaviour
     /// Mode 0 hides fuel bars, mode 1 hides both sets, and any other value hides only the payload
     /// bars.
     /// </summary>
-    private void HideBars(int n)
+    private void HideBars(int mode)
     {
-        if (n == 0)
+        if (mode == 0)
         {
             SetFuelInactive();
             return;
         }
 
-        if (n == 1)
+        if (mode == 1)
         {
             SetFuelInactive();
             SetPayloadInactive();
@@ -670,17 +670,17 @@ public class UnitSelectManager : MonoBehaviour
 
     private void SetPayloadInactive()
     {
-        foreach (Transform o in payloadBars)
+        foreach (Transform bar in payloadBars)
         {
-            o.gameObject.SetActive(false);
+            bar.gameObject.SetActive(false);
         }
     }
 
     private void SetFuelInactive()
     {
-        foreach (Transform o in fuelBars)
+        foreach (Transform bar in fuelBars)
         {
-            o.gameObject.SetActive(false);
+            bar.gameObject.SetActive(false);
         }
     }
 
